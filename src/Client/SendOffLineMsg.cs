@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;   
 using SolvoRio.VPN.Common;
-using SolvoRio.VPN.Server;
 
 namespace SolvoRio.VPN.Client
 {

@@ -3,9 +3,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using SolvoRio.VPN.Common;
-using SolvoRio.VPN.Server;
 
-using SolvoRio.Framework.Common;
 using SolvoRio.Framework.Logging;
 
 
