@@ -72,12 +72,14 @@ namespace SolvoRio.VPN.Stubs
             if (!frame.StartsWith("\x01\x0B", StringComparison.Ordinal))
                 return null;
             string[] fields = frame.Substring(2, frame.Length - 3).Split('|');
+            if (fields.Length != 3)
+                return null;
             lock (_usersLock)
             {
                 string[] users = File.ReadAllLines(_usersFile);
                 for (int i = 0; i < users.Length; i++)
                 {
-                    if (fields.Length != 3 || users[i] != fields[0] + "|" + fields[1])
+                    if (users[i] != fields[0] + "|" + fields[1])
                         continue;
                     users[i] = fields[0] + "|" + fields[2];
                     File.WriteAllLines(_usersFile, users);
