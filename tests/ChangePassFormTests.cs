@@ -82,6 +82,8 @@ namespace SolvoRio.VPN.Client.Tests
         [Fact]
         public void ChangeIsSentAndTheServersAnswerReported()
         {
+            foreach (string field in new[] { "txtOldPass", "txtNewPass1", "txtNewPass2" })
+                Assert.Equal('*', ((TextBox)_form.Controls.Find(field, true)[0]).PasswordChar);
             Change("secret", "newpass", "newpass");
 
             Assert.Equal("\x01\x0B" + "alice|secret|newpass\x04", ReceiveFrame());

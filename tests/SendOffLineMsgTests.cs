@@ -24,7 +24,7 @@ namespace SolvoRio.VPN.Client.Tests
                 Directory.Delete(Folder, true);
             Directory.CreateDirectory(Folder);
             _bob.Start();
-            Save("carol_1.xml", "hi carol");
+            Save("bobby_1.xml", "hi bobby");
         }
 
         public void Dispose()
@@ -80,7 +80,7 @@ namespace SolvoRio.VPN.Client.Tests
                 "\x01\x09" + "alice|1|Offline message from Alice|are you there?",
                 "\x01\x09" + "alice|1|Offline message from Alice|hello" }, frames.Skip(1).OrderBy(f => f, StringComparer.Ordinal));
             SpinWait.SpinUntil(() => Directory.GetFiles(Folder).Length == 1, 5000);
-            Assert.Equal(new[] { Path.Combine(Folder, "carol_1.xml") }, Directory.GetFiles(Folder));
+            Assert.Equal(new[] { Path.Combine(Folder, "bobby_1.xml") }, Directory.GetFiles(Folder));
         }
 
         [Fact]

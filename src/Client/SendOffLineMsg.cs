@@ -46,7 +46,8 @@ namespace SolvoRio.VPN.Client
             string[] allFiles = Directory.GetFiles("Offline\\");
             foreach (string filename in allFiles)
             {
-                if (filename.IndexOf(_client.userid) > -1)
+                string name = Path.GetFileNameWithoutExtension(filename);
+                if (name.StartsWith(_client.userid + "_") && name.LastIndexOf('_') == _client.userid.Length)
                     filelist.Add(filename);
             }
             return filelist;

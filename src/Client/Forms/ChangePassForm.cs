@@ -180,6 +180,7 @@ namespace SolvoRio.VPN.Client.Forms
         {
             StopTimer();
             SetControlVisible(pBar, false);
+            btnChange.Enabled = true;
             SetMsgBox("Fail to change password!!!");
         }
 
@@ -251,6 +252,7 @@ namespace SolvoRio.VPN.Client.Forms
             // 
             this.txtOldPass.Location = new System.Drawing.Point(170, 20);
             this.txtOldPass.Name = "txtOldPass";
+            this.txtOldPass.Properties.PasswordChar = '*';
             this.txtOldPass.Size = new System.Drawing.Size(115, 22);
             this.txtOldPass.TabIndex = 0;
             // 
@@ -258,6 +260,7 @@ namespace SolvoRio.VPN.Client.Forms
             // 
             this.txtNewPass1.Location = new System.Drawing.Point(170, 52);
             this.txtNewPass1.Name = "txtNewPass1";
+            this.txtNewPass1.Properties.PasswordChar = '*';
             this.txtNewPass1.Size = new System.Drawing.Size(115, 22);
             this.txtNewPass1.TabIndex = 1;
             // 
@@ -265,6 +268,7 @@ namespace SolvoRio.VPN.Client.Forms
             // 
             this.txtNewPass2.Location = new System.Drawing.Point(170, 82);
             this.txtNewPass2.Name = "txtNewPass2";
+            this.txtNewPass2.Properties.PasswordChar = '*';
             this.txtNewPass2.Size = new System.Drawing.Size(115, 22);
             this.txtNewPass2.TabIndex = 2;
             // 
