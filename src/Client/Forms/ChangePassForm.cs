@@ -124,7 +124,7 @@ namespace SolvoRio.VPN.Client.Forms
                 }
                 else
                 {
-                    XtraMessageBox.Show(this, (string)text, "Change Password");
+                    XtraMessageBox.Show(this, text, "Change Password");
                     btnCancel.Text = "Close";
                 }
 
