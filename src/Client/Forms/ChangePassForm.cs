@@ -140,20 +140,20 @@ namespace SolvoRio.VPN.Client.Forms
 
         private delegate void SetIConDelegate(System.Drawing.Icon icon);
 
-        private delegate void SetControlEnableDelegate(Control ctrl, bool enable);
+        private delegate void SetControlVisibleDelegate(Control ctrl, bool visible);
 
-        internal void SetControlVisible(Control ctrl, bool enable)
+        internal void SetControlVisible(Control ctrl, bool visible)
         {
             try
             {
                 if (ctrl.InvokeRequired)
                 {
-                    SetControlEnableDelegate d = SetControlVisible;
-                    this.Invoke(d, new object[] { ctrl, enable });
+                    SetControlVisibleDelegate d = SetControlVisible;
+                    this.Invoke(d, new object[] { ctrl, visible });
                 }
                 else
                 {
-                    ctrl.Visible = enable;
+                    ctrl.Visible = visible;
                 }
             }
             catch (Exception ex)
